@@ -1,0 +1,7 @@
+namespace TrapHub.Core;
+
+/// <summary>
+/// Positional record: equality compares all twelve fields; change state through with-expressions.
+/// </summary>
+public sealed record Trap(long Id, int TypeId, int RoomId, int Floor, Spot Position, TrapState State, int PreyId, int BaitId,
+    int StoreCount, int Durability, int MaxDurability, bool IsTakeQueued);
