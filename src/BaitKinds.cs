@@ -34,3 +34,6 @@ public static class BaitKinds
         return BaitKind.Other;
     }
 }
+
+/// <summary>A bait's kind, from the lead of its effect text.</summary>
+public enum BaitKind { Universal, Preference, Specialized, Balanced, Other }

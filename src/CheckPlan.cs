@@ -68,3 +68,6 @@ public sealed record CheckPlan(
         => !type.HasStore && type.AcceptedBait.Count > 0 && trap.PreyId > 0
            && trap.BaitId == 0 && trap.Durability - type.CatchCost <= 0;
 }
+
+/// <summary>Why a check leaves a trap alone.</summary>
+public enum CheckSkip { NoBait, Breaks }

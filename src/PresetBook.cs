@@ -21,8 +21,8 @@ public sealed record PresetBook(
         Presets: new[]
         {
             new BaitPreset(FirstPresetId, firstPresetName, Array.Empty<BaitStep>(),
-                ReportShortage: true, Source: BaitSource.BagThenHome, Clean: true,
-                Replenish: AutoRebait.Off),
+                LastResort: true, Source: BaitSource.BagThenHome, SpoilFirst: true,
+                Auto: AutoRebait.Off),
         },
         Allowed: new HashSet<int>(),
         TypeDefaults: KnownTrapTypes.ToDictionary(type => type, _ => FirstPresetId),

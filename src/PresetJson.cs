@@ -176,7 +176,7 @@ public static class PresetJson
         json.WriteEndArray();
         json.WriteBoolean("lastResort", preset.LastResort);
         // Every source other than Bag is written as home, matching the reader, which treats every
-        // value but "bag" as Home.
+        // value but "bag" as BagThenHome.
         json.WriteString("source", preset.Source == BaitSource.Bag ? "bag" : "home");
         json.WriteBoolean("spoilFirst", preset.SpoilFirst);
         // An undefined AutoRebait value throws here and aborts the whole WriteBook.
@@ -224,7 +224,7 @@ public static class PresetJson
             Name: name.Length > MaxNameLength ? name[..MaxNameLength] : name,
             Steps: steps,
             LastResort: Bool(node["lastResort"]) ?? true,
-            Source: Text(node["source"]) == "bag" ? BaitSource.Bag : BaitSource.Home,
+            Source: Text(node["source"]) == "bag" ? BaitSource.Bag : BaitSource.BagThenHome,
             SpoilFirst: Bool(node["spoilFirst"]) ?? true,
             Auto: Text(node["auto"]) switch
             {

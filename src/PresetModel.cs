@@ -17,3 +17,9 @@ public sealed record BaitPreset(
     BaitSource Source,
     bool SpoilFirst,
     AutoRebait Auto);
+
+/// <summary>Where a preset takes bait from: the bag only, or the bag, then home storage.</summary>
+public enum BaitSource { Bag, BagThenHome }
+
+/// <summary>When a preset baits empty traps by itself: never, on the player's floor, or always.</summary>
+public enum AutoRebait { Off, Nearby, Always }

@@ -87,3 +87,9 @@ public static class Sounds
       _ => null,
    };
 }
+
+/// <summary>The trap groups the game gives a catch sound of their own.</summary>
+public enum SoundGroup { LiveCaptureCage, SimpleBirdNet, OtherTraps }
+
+/// <summary>How a group's catch sound plays.</summary>
+public enum SoundMode { Normal, Once, Muted }

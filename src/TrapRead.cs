@@ -14,4 +14,14 @@ namespace TrapHub.Core
 		public sealed record NoGame : TrapRead;
 		public sealed record Ready(TrapWorld World) : TrapRead;
 	}
+
+	/// <summary>The game as the core sees it: a read of the traps, and the three actions.</summary>
+	public interface ITrapGame
+	{
+		TrapRead Read();
+		bool SetBait(long trapId, long instanceId, int itemId);
+		bool Take(long trapId, bool fromStore);
+		bool Dismantle(long trapId);
+		int FloorCost(int fromFloor, int toFloor);
+	}
 }

@@ -201,9 +201,9 @@ public static class TrapView
     private static void WriteSettings(Utf8JsonWriter json, ViewSettings settings)
     {
         json.WriteStartObject("sounds");
-        // Every group is written, and a group missing from the settings shows as Off.
+        // Every group is written, and a group missing from the settings shows as Normal.
         foreach (var group in (SoundGroup[])Enum.GetValues(typeof(SoundGroup)))
-            json.WriteString(Sounds.GroupKey(group), Sounds.ModeName(settings.Sounds.TryGetValue(group, out var mode) ? mode : SoundMode.Off));
+            json.WriteString(Sounds.GroupKey(group), Sounds.ModeName(settings.Sounds.TryGetValue(group, out var mode) ? mode : SoundMode.Normal));
         json.WriteEndObject();
         json.WriteBoolean("soundsElsewhere", settings.SoundsElsewhere);
         json.WriteString("key", settings.Key);

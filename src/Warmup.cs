@@ -43,6 +43,22 @@ public static class Warmup
             "warm-up");
     }
 
+    /// <summary>Runs the core once over the warm-up world, so the first real read, check and
+    /// drawing don't wait for it to load and compile.</summary>
+    public static void Run()
+    {
+        var world = World();
+        var game = new Home(world);
+        var book = PresetBook.First("warm-up").Allow(new[] { BaitId }, true);
+        TrapView.Ready(world, book, new ViewSettings(new Dictionary<SoundGroup, SoundMode>(), false, ""));
+        HudView.Ready(world, book, game.FloorCost, true, "");
+        CatalogView.Write(world.Catalog);
+        PresetJson.ReadBook(PresetJson.WriteBook(book));
+        PageCommand.Parse(PageCommand.Prefix + "checkall");
+        TrapRun.CheckAll(game, book, null);
+        TrapRun.Auto(game, book, 0f, new Dictionary<long, float>());
+    }
+
     /// <summary>
     /// Read always returns Ready, and every action returns false, so nothing in the game changes.
     /// </summary>

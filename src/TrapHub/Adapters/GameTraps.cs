@@ -77,6 +77,61 @@ internal sealed class GameTraps(Action<string> log) : ITrapGame
     /// kept until a new load.</summary>
     private readonly Dictionary<(int From, int To), int> _floorCosts = [];
 
+    /// <summary>The traps as they stand: NoGame without a game; NotReady, with the reason in the
+    /// game's language, while no world is loaded, the survivor is away from home, the catalogue is
+    /// still being built or the read failed; otherwise Ready.</summary>
+    public TrapRead Read()
+    {
+        var isChinese = GameNames.IsChinese();
+        try
+        {
+            if (GameSingleton.Existing<BattleLogicWorld>() == null)
+                return new TrapRead.NoGame();
+            if (LoadedGame() is not { } game || game.World._TrapManager is not { } traps)
+                return NotReady(Texts.NoWorld, isChinese);
+            var (world, config, agents, role) = game;
+            ForgetIfNewLoad(config, world);
+            if (!IsHome(agents))
+                return NotReady(Texts.Away, isChinese);
+
+            var key = (config.Pointer, isChinese);
+            if (_catalog == null || _catalogKey != key)
+            {
+                // A build read against another file or language starts over.
+                if (_build == null || _buildKey != key)
+                {
+                    _buildKey = key;
+                    _buildTraps = traps;
+                    _build = new SlicedJob(CatalogSteps(config), SliceMilliseconds);
+                }
+                if (!_build.Run())
+                    return NotReady(Texts.Loading, isChinese, isStillLoading: true);
+                (_catalog, _catalogKey, _slots) = (_built, key, _builtSlots);
+                _build = null;
+                _buildTraps = null;
+            }
+
+            var catalog = WithCatchCosts(_catalog!, config, traps);
+            var roleId = role.InstanceId;
+            return new TrapRead.Ready(new TrapWorld(
+                catalog,
+                ReadTraps(world, config, traps, catalog, roleId),
+                ReadStock(world._ItemManager, catalog, roleId, world._GameTimeManager?.TotalHours ?? 0),
+                ReadBonus(world),
+                Floors.Level(ExploreSearchStateManager.GetCurrentMapId()),
+                PositionOf(role),
+                world.SaveKey));
+        }
+        catch (Exception ex)
+        {
+            ReportOnce("read", ex);
+            return NotReady(Texts.ReadFailed, isChinese);
+        }
+    }
+
+    private static TrapRead NotReady(Phrase reason, bool isChinese, bool isStillLoading = false) =>
+        new TrapRead.NotReady(reason.Pick(isChinese), isStillLoading);
+
     /// <summary>Put bait on a trap that has none — true when the game shows the trap baited with
     /// that item afterwards.</summary>
     public bool SetBait(long trapId, long instanceId, int itemId)
