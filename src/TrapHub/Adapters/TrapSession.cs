@@ -166,10 +166,11 @@ internal sealed class TrapSession
             case PageCommand.Allow allow:
                 return _presets.Edit(book => BookEdits.Allow(book, allow, zh), zh);
             case PageCommand.Sound sound:
-                _setSound(sound.Group, sound.Mode);
-                return _isSoundsElsewhere
+                var told = _isSoundsElsewhere
                     ? Texts.SoundsElsewhere.Pick(zh)
                     : Texts.SoundSet.Say(zh, Sounds.GroupName(sound.Group).Pick(zh), Sounds.ModeLabel(sound.Mode).Pick(zh));
+                _setSound(sound.Group, sound.Mode);
+                return told;
             default:
                 return null;
         }
