@@ -1,5 +1,6 @@
 // Stand-in for the game's loading of a saved world: reads a world file (JSON, as in stubs/world.json)
 // into the game stand-in's managers and tables, and moves the survivor. Not part of the real game.
+using System.Net;
 using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization;
@@ -63,9 +64,14 @@ public sealed class WorldFile
         Move(file.Map, file.Position[0], file.Position[1], file.Position[2]);
         using var hud = new StreamReader(Assembly.GetExecutingAssembly().GetManifestResourceStream("hud.html")!);
         WebUi.Hud = new WebView("hud");
-        WebUi.Hud.Load(hud.ReadToEnd());
+        // The Home Traps list has a row for each placed trap.
+        WebUi.Hud.Load(hud.ReadToEnd().Replace("<li>Traps placed at home</li>", string.Concat(file.Traps.Select(trap =>
+            $"<li data-trap-id=\"{trap.InstanceId}\">{WebUtility.HtmlEncode(TrapName(file.Config, trap))}</li>"))));
         return world;
     }
+
+    private static string? TrapName(ConfigManager config, PlacedTrap trap) =>
+        config._Config_Trap_Dict?.GetValueOrDefault(trap.TrapConfigId) is { } row ? config.GetText(row.Name ?? "") ?? row.Name_Local : null;
 
     /// <summary>The survivor walks to a point on a map.</summary>
     public static void Move(int map, float x, float y, float z)
