@@ -19,8 +19,9 @@ internal sealed class TrapPage
     private readonly Action<string> _log;
     private readonly PageHost _host;
 
-    /// <summary>The language of the words last handed to the HUD; null before the first.</summary>
+    /// <summary>The language of the words and the catalogue last handed to the HUD.</summary>
     private bool? _hudChinese;
+    private TrapCatalog? _hudCatalog;
 
     public TrapPage(Action<string> log)
     {
@@ -46,14 +47,18 @@ internal sealed class TrapPage
     /// <summary>The JSON of <see cref="TrapView"/>.</summary>
     public void State(string state) => _host.Run($"window.__sltraphubState&&__sltraphubState({state});");
 
-    /// <summary>The JSON of <see cref="HudView"/> and how many traps need the player; the HUD's
-    /// script and its words go in first where the HUD lacks them.</summary>
-    public void Hud(string hint, int needs, bool isChinese)
+    /// <summary>The JSON of <see cref="HudView"/> and how many traps need the player. The HUD's
+    /// script goes in first where the HUD lacks it, and with it, or when they change, the words and
+    /// the catalogue's names.</summary>
+    public void Hud(string hint, int needs, TrapCatalog? catalog, bool isChinese)
     {
-        if (_host.EnsureInHud(HudScript) || _hudChinese != isChinese)
+        if (_host.EnsureInHud(HudScript) || _hudChinese != isChinese || catalog != null && !ReferenceEquals(catalog, _hudCatalog))
         {
             _hudChinese = isChinese;
             _host.RunInHud(PageWords.Script(isChinese));
+            _hudCatalog = catalog;
+            if (catalog != null)
+                _host.RunInHud($"window.__sltraphubCatalog&&__sltraphubCatalog({CatalogView.Write(catalog)});");
         }
         _host.RunInHud($"window.__sltraphubHud&&__sltraphubHud({hint},{needs});");
     }

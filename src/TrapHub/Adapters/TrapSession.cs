@@ -261,7 +261,7 @@ internal sealed class TrapSession
             _noteShown = note;
             if (_page.IsShown)
                 _page.State(TrapView.NotReady(note, Settings()));
-            _page.Hud(HudView.NotReady(), 0, zh);
+            _page.Hud(HudView.NotReady(), 0, null, zh);
             return;
         }
 
@@ -278,7 +278,7 @@ internal sealed class TrapSession
             }
             _page.State(TrapView.Ready(world, book, Settings()));
         }
-        _page.Hud(HudView.Ready(world, book, _game.FloorCost, _isRebaitOnCheck, KeyName(_checkKey)), TrapView.NeedsYou(world), zh);
+        _page.Hud(HudView.Ready(world, book, _game.FloorCost, _isRebaitOnCheck, KeyName(_checkKey)), TrapView.NeedsYou(world), world.Catalog, zh);
         _drawn.Remember(world, book);
     }
 
