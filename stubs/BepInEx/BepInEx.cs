@@ -19,7 +19,6 @@ namespace BepInEx
     {
         public string GUID { get; } = guid;
         public string Name { get; } = name;
-        public string Version { get; } = version;
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -51,9 +50,7 @@ namespace BepInEx.Configuration
 {
     public sealed class ConfigDescription(string description, AcceptableValueBase? acceptableValues = null, params object[] tags)
     {
-        public string Description { get; } = description;
         public AcceptableValueBase? AcceptableValues { get; } = acceptableValues;
-        public object[] Tags { get; } = tags;
     }
 
     public abstract class AcceptableValueBase

@@ -20,8 +20,6 @@ public sealed class IconIndex(IReadOnlyDictionary<string, string> files)
 {
     public static readonly IconIndex Empty = new(new Dictionary<string, string>());
 
-    public int Count => files.Count;
-
     /// <summary>The address of the icon a game path names, by its file name; null when there is none.</summary>
     public string? Resolve(string? name) => name == null ? null : files.GetValueOrDefault(Path.GetFileNameWithoutExtension(name));
 }
