@@ -1,7 +1,8 @@
 // The host's part: plays BepInEx and the game for the plug-in. Loads a world file into the game
 // stand-in, makes the plug-in with its config under ./run, calls Load, runs frames, and carries out
 // the lines typed on standard input. Prints what the player would see, and keeps the window's and
-// the HUD's documents, with the scripts run in them, as run/window.html and run/hud.html.
+// the last document each of the window and the HUD showed, with the scripts run in them, as
+// run/window.html and run/hud.html.
 using BepInEx;
 using BepInEx.Logging;
 using BepInEx.Unity.IL2CPP;
@@ -31,7 +32,8 @@ AudioManager.Stopped += sound => Console.WriteLine($"sound: {sound.Path} stops a
 WebView.Changed += (view, what) =>
 {
     Console.WriteLine($"{view.Name}: {(what.Length > 160 ? what[..160] + "…" : what)}");
-    File.WriteAllText(Path.Combine(run, view.Name + ".html"), view.Document == null ? "" : view.Page());
+    if (view.Document != null)
+        File.WriteAllText(Path.Combine(run, view.Name + ".html"), view.Page());
 };
 
 Directory.CreateDirectory(run);
