@@ -66,7 +66,7 @@ public static class CatalogView
         foreach (var baitId in type.AcceptedBait.OrderBy(id => id)) json.WriteNumberValue(baitId);
         json.WriteEndArray();
         json.WriteStartArray("catches");
-        foreach (var rate in type.Prey) json.WriteNumberValue(rate.PreyId);
+        foreach (var rate in type.Prey.OrderBy(rate => rate.PreyId)) json.WriteNumberValue(rate.PreyId);
         json.WriteEndArray();
         json.WriteEndObject();
     }
