@@ -1,6 +1,3 @@
-using HarmonyLib;
-using UnityEngine;
-
 namespace TrapHub.Core
 {
 	public abstract record TrapRead

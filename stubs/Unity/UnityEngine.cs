@@ -55,11 +55,3 @@ namespace UnityEngine
         }
     }
 }
-
-namespace UnityEngine.SceneManagement
-{
-    public static class SceneManager
-    {
-        public static int sceneCount => 1;
-    }
-}

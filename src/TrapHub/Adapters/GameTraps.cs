@@ -1,15 +1,8 @@
-using BepInEx;
-using Il2CppInterop.Runtime;
 using ExiledToolkit.Game;
 using ExiledToolkit.Kit;
 using ExiledToolkit.Web;
 using GameCore.HotUpdate;
 using GameCore.HotUpdate.Battle.Logic;
-using UnityEngine.SceneManagement;
-using Il2CppDict = Il2CppSystem.Collections.Generic.Dictionary<int, GameCore.HotUpdate.Config_Trap>;
-using Il2CppSlots = Il2CppSystem.Collections.Generic.Dictionary<int, GameCore.HotUpdate.Config_TrapSlot>;
-using Il2CppRoomBias = Il2CppSystem.Collections.Generic.Dictionary<int, GameCore.HotUpdate.Config_TrapRoomBias>;
-using Il2CppRooms = Il2CppSystem.Collections.Generic.Dictionary<int, GameCore.HotUpdate.Config_MapRoom>;
 using TrapHub.Core;
 
 namespace TrapHub.Adapters;
