@@ -86,12 +86,12 @@ public static class CatalogView
         foreach (var (preyId, _) in bait.Coefficients
                      .Where(pair => pair.Value > 1f)
                      .OrderByDescending(pair => pair.Value)
-                     .ThenBy(pair => (int)pair.Key))
+                     .ThenBy(pair => pair.Key))
         {
             // Prey IDs absent from the catalog are skipped, so every draw points at an entry in
             // "prey".
-            if (!catalog.Prey.ContainsKey((int)preyId)) continue;
-            json.WriteNumberValue((int)preyId);
+            if (!catalog.Prey.ContainsKey(preyId)) continue;
+            json.WriteNumberValue(preyId);
         }
         json.WriteEndArray();
         json.WriteEndObject();

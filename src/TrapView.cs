@@ -202,7 +202,7 @@ public static class TrapView
     {
         json.WriteStartObject("sounds");
         // Every group is written, and a group missing from the settings shows as Normal.
-        foreach (var group in (SoundGroup[])Enum.GetValues(typeof(SoundGroup)))
+        foreach (var group in Enum.GetValues<SoundGroup>())
             json.WriteString(Sounds.GroupKey(group), Sounds.ModeName(settings.Sounds.TryGetValue(group, out var mode) ? mode : SoundMode.Normal));
         json.WriteEndObject();
         json.WriteBoolean("soundsElsewhere", settings.SoundsElsewhere);

@@ -339,7 +339,7 @@ internal sealed class GameTraps(Action<string> log) : ITrapGame
             // excluded from the cost pool.
             if (item.OwnerId != roleId && ItemManager.IsExcludedFromCostPool(item.OwnerId))
                 continue;
-            stock.Add(new(((BaseEntity)item).InstanceId, item.ItemConfigId, item.ItemCount, item.OwnerId == roleId, BaitUnit.HoursLeftAt(item.StartTime, item.TimeLeft, hourNow)));
+            stock.Add(new(item.InstanceId, item.ItemConfigId, item.ItemCount, item.OwnerId == roleId, BaitUnit.HoursLeftAt(item.StartTime, item.TimeLeft, hourNow)));
         }
         return stock;
     }
