@@ -55,7 +55,7 @@ public abstract record PageCommand
 
         // Each arm needs both the name and the exact part count, so a missing or extra segment
         // gives null rather than a partial command.
-        PageCommand command = (parts[0], parts.Length) switch
+        return (parts[0], parts.Length) switch
         {
             ("toggle", 1) => new Toggle(),
             ("close", 1) => new Close(),
@@ -79,8 +79,6 @@ public abstract record PageCommand
                 new Sound(group, Sounds.ParseMode(parts[2])),
             _ => null,
         };
-
-        return command;
     }
 
     /// <summary>
