@@ -8,7 +8,7 @@ namespace TrapHub.Core;
 public sealed record CheckPlan(
     IReadOnlyList<Trap> Take,                           // collected, in route order
     IReadOnlyList<(Trap Trap, BaitChoice? Bait)> Bait,  // visited in order
-    IReadOnlyList<(Trap, CheckSkip Why)> Skipped)       // a named reason, kept as a data to be shown
+    IReadOnlyList<(Trap Trap, CheckSkip Why)> Skipped)  // a named reason, kept as a data to be shown
 {
     /// <summary>What a CHECK or a rebait would do in these conditions.</summary>
     public static CheckPlan For(TrapWorld world, PresetBook book, Func<int, int, int> floorCost, int? onlyFloor, bool isRefill)
@@ -49,7 +49,7 @@ public sealed record CheckPlan(
 
     /// <summary>Every trap the run goes to, each once.</summary>
     public IEnumerable<Trap> Touched()
-        => Take.Concat(Bait.Where(pair => pair.Bait is not null).Select(pair => pair.Item1))
+        => Take.Concat(Bait.Where(pair => pair.Bait is not null).Select(pair => pair.Trap))
                .GroupBy(trap => trap.Id)
                .Select(group => group.First());
 

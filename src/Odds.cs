@@ -17,7 +17,7 @@ namespace TrapHub.Core
 		{
 			var bait = catalog.Baits.TryGetValue(baitId, out var data) ? data : null;
 
-			var weights = new List<(int id, double w)>();
+			var weights = new List<(int Id, double Weight)>();
 			foreach (var rate in type.Prey)
 			{
 				double w = rate.BaseRate * (bait?.CoefficientFor(rate.PreyId) ?? 1f);
@@ -30,12 +30,12 @@ namespace TrapHub.Core
 			// Non-positive type empty weight falls back to 50. Example: prey weights 30 and 20
 			// with empty 50 give 0.3, 0.2 and nothing 0.5.
 			var empty = (1 - bonus.EmptyReduction) * (type.EmptyWeight > 0 ? type.EmptyWeight : DefaultEmptyWeight);
-			var total = weights.Sum(w => w.w) + Math.Max(0.0, empty);
+			var total = weights.Sum(prey => prey.Weight) + Math.Max(0.0, empty);
 			// No positive prey weight and empty clamped to zero: report a certain empty trap.
 			if (total <= 0) return new OddsResult(Array.Empty<(int, double)>(), 1.0);
 
 			return new OddsResult(
-				weights.Select(w => (w.id, w.w / total)).OrderByDescending(c => c.Item2).ToList(),
+				weights.Select(prey => (prey.Id, Chance: prey.Weight / total)).OrderByDescending(prey => prey.Chance).ToList(),
 				Math.Max(0.0, empty) / total);
 		}
 	}

@@ -22,6 +22,6 @@ public static class PageWords
     /// </summary>
     private static string Statement(bool isChinese) =>
         "window.__sltraphubWords={" +
-        string.Join(",", Texts.Page.Select(word => JsText.Literal(word.Item1) + ":" + JsText.Literal(word.Item2.Pick(isChinese)))) +
+        string.Join(",", Texts.Page.Select(word => JsText.Literal(word.Name) + ":" + JsText.Literal(word.Text.Pick(isChinese)))) +
         "};";
 }

@@ -54,10 +54,10 @@ internal sealed class GameTraps(Action<string> log) : ITrapGame
     private TrapCatalog? _built;
 
     /// <summary>Each slot's map and room, by slot name.</summary>
-    private Dictionary<string, (int Floor, int Place)> _slots = [];
+    private Dictionary<string, (int MapId, int RoomId)> _slots = [];
 
     /// <summary>The slot table of the build in progress — installed when its job completes.</summary>
-    private Dictionary<string, (int Floor, int Place)> _builtSlots = [];
+    private Dictionary<string, (int MapId, int RoomId)> _builtSlots = [];
 
     /// <summary>What the file is loaded from, so a new game loads it again.</summary>
     private (nint Config, nint World) _loadKey;
@@ -278,9 +278,9 @@ internal sealed class GameTraps(Action<string> log) : ITrapGame
         var slotName = trap.SlotNodeName ?? "";
         // A slot name missing from the table falls back to floor 1, room 0. Room 0 never gets a
         // name, because the catalogue skips ids of zero or below.
-        var slot = _slots.TryGetValue(slotName, out var home) ? home : (1, 0);
+        (int MapId, int RoomId) slot = _slots.TryGetValue(slotName, out var home) ? home : (Floors.GroundMap, 0);
         return new(
-            trap.InstanceId, trap.TrapConfigId, slot.Item2, Floors.Level(slot.Item1),
+            trap.InstanceId, trap.TrapConfigId, slot.RoomId, Floors.Level(slot.MapId),
             SlotPosition(config, slotName), StateOf(trap),
             trap.HasPrey ? trap.PreyItemConfigId : 0,
             trap.BaitItemConfigId,
@@ -424,7 +424,7 @@ internal sealed class GameTraps(Action<string> log) : ITrapGame
         var names = new Dictionary<int, string>();
         // Room ids from the slots and from the bias are merged and duplicates dropped. For
         // example, slots naming 3 and 4 and bias naming 4 and 0 give 3 and 4.
-        var wanted = slots.Values.Select(slot => slot.Item2).Concat(bias.Keys).Distinct().Where(id => id > 0).ToList();
+        var wanted = slots.Values.Select(slot => slot.RoomId).Concat(bias.Keys).Distinct().Where(id => id > 0).ToList();
         foreach (var roomId in wanted)
         {
             var name = RoomName(config, roomId, bias.TryGetValue(roomId, out var preference) ? preference.Name : null);
@@ -557,7 +557,7 @@ internal sealed class GameTraps(Action<string> log) : ITrapGame
 
     /// <summary>Each slot's map and room, by its position name; rows without a position are
     /// skipped.</summary>
-    private static Dictionary<string, (int Floor, int Place)> ReadSlots(ConfigManager config)
+    private static Dictionary<string, (int MapId, int RoomId)> ReadSlots(ConfigManager config)
     {
         var slots = new Dictionary<string, (int, int)>();
         var rows = config._Config_TrapSlot_Dict;
