@@ -25,21 +25,20 @@ public static class Warmup
         var catalog = new TrapCatalog(types, baits, prey,
             new Dictionary<int, string> { [RoomId] = "Pantry" },
             new Dictionary<int, IReadOnlyDictionary<int, float>> { [RoomId] = new Dictionary<int, float> { [PreyId] = 2f } });
-        // One trap per state: Prey, NoBait, Armed and Halted; the fourth argument varies between
-        // 1, 2 and -1.
+        // One trap per state: Prey, NoBait, Armed and Halted, on floors 1, 1, 2 and -1.
         var traps = new List<Trap>
         {
-            new(1, TypeId, RoomId, RoomId, new Spot(1, 0, 0), TrapState.Prey, PreyId, 0, 0, 10, PreyId, false),
-            new(2, TypeId, RoomId, RoomId, new Spot(2, 0, 0), TrapState.NoBait, 0, 0, 0, PreyId, PreyId, false),
-            new(3, TypeId, RoomId, 2, new Spot(3, 0, 0), TrapState.Armed, 0, BaitId, 0, PreyId, PreyId, false),
-            new(4, TypeId, RoomId, -1, new Spot(4, 0, 0), TrapState.Halted, 0, 0, 0, 0, PreyId, false),
+            new(1, TypeId, RoomId, 1, new Spot(1, 0, 0), TrapState.Prey, PreyId, 0, 0, 10, 100, false),
+            new(2, TypeId, RoomId, 1, new Spot(2, 0, 0), TrapState.NoBait, 0, 0, 0, 100, 100, false),
+            new(3, TypeId, RoomId, 2, new Spot(3, 0, 0), TrapState.Armed, 0, BaitId, 0, 100, 100, false),
+            new(4, TypeId, RoomId, -1, new Spot(4, 0, 0), TrapState.Halted, 0, 0, 0, 0, 100, false),
         };
         var stock = new List<BaitUnit>
         {
             new(1, BaitId, 3, true, 12),
             new(2, BaitId, 5, false, null),
         };
-        return new TrapWorld(catalog, traps, stock, OddsBonus.None, RoomId, new Spot(0, 0, 0),
+        return new TrapWorld(catalog, traps, stock, OddsBonus.None, 1, new Spot(0, 0, 0),
             "warm-up");
     }
 

@@ -34,11 +34,11 @@ public sealed class Plugin : BasePlugin
     {
         ModUiSize.Bind(Config, UiSizeName, null, null);
 
-        ConfigEntry<KeyCode> panelKey = Config.Bind("General", "PanelKey", Enum.Parse<KeyCode>("None"),
+        ConfigEntry<KeyCode> panelKey = Config.Bind("General", "PanelKey", KeyCode.None,
             "Key that opens and closes the Trap Hub window, used with Shift while PanelKeyShift is true. Unbound by default: the trap button in the HUD's tool column opens the window. Set a key here to open it from the keyboard too.\n打开和关闭 Trap Hub 窗口的按键。PanelKeyShift 为 true 时需同时按住 Shift。默认不绑定：HUD 工具栏中的陷阱按钮可以打开窗口。在这里设置按键后，也可以用键盘打开。");
         ConfigEntry<bool> panelKeyShift = Config.Bind("General", "PanelKeyShift", true,
             "When true, the window opens with Shift and PanelKey together, so PanelKey alone is free for Check traps. Set it to false to open the window with PanelKey alone.\n设为 true 时，需同时按住 Shift 和 PanelKey 才会打开窗口，单按 PanelKey 留给巡查陷阱。设为 false 则单按 PanelKey 即可打开窗口。");
-        ConfigEntry<KeyCode> checkKey = Config.Bind("General", "CheckKey", Enum.Parse<KeyCode>("None"),
+        ConfigEntry<KeyCode> checkKey = Config.Bind("General", "CheckKey", KeyCode.None,
             "Key that checks every trap at once: collects every catch, then baits every empty trap from its preset. Unbound by default: the Check traps button in the HUD's Home Traps list does the same. Set a key here to check traps from the keyboard too.\n一键巡查所有陷阱的按键：先拾取所有猎物，再按预设为空陷阱布饵。默认不绑定：HUD 家中陷阱列表里的巡查按钮可以做同样的事。在这里设置按键后，也可以用键盘巡查。");
         ConfigEntry<bool> rebaitOnCheck = Config.Bind("General", "RebaitOnCheck", true,
             "When true, Check traps also baits every trap it empties, in the same trip. When false, it baits only traps that are already empty. The Re-bait box beside the Check traps button in the HUD's Home Traps list sets this too.\n设为 true 时，巡查陷阱会在同一趟中为拾取后的陷阱补饵。设为 false 时，只为本来就空着的陷阱布饵。HUD 家中陷阱列表里巡查按钮旁的「布饵」勾选框也会修改此项。");
