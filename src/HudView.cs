@@ -108,7 +108,7 @@ public static class HudView
         return System.Text.Encoding.UTF8.GetString(stream.GetBuffer(), 0, (int)stream.Length);
     }
 
-    private static void WriteRebaitAll(Utf8JsonWriter json, TrapWorld world, System.Collections.Generic.IReadOnlyList<(Trap Trap, BaitChoice? Bait)> rebait)
+    private static void WriteRebaitAll(Utf8JsonWriter json, TrapWorld world, IReadOnlyList<(Trap Trap, BaitChoice? Bait)> rebait)
     {
         json.WriteStartArray("fill");
         foreach (var group in rebait.Where(pair => pair.Bait is not null).GroupBy(pair => (Bait: pair.Bait!.ItemId, Room: world.Catalog.RoomName(pair.Trap.RoomId)))) {
@@ -125,7 +125,7 @@ public static class HudView
         json.WriteNumber("fillNone", rebait.Count(pair => pair.Bait is null));
     }
 
-    private static void WriteTrap(Utf8JsonWriter json, TrapWorld world, Trap trap, System.Collections.Generic.IReadOnlyDictionary<long, BaitChoice?> next)
+    private static void WriteTrap(Utf8JsonWriter json, TrapWorld world, Trap trap, IReadOnlyDictionary<long, BaitChoice?> next)
     {
         TrapType type = world.Catalog.Types[trap.TypeId];
         json.WriteStartObject();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.Json;
@@ -55,7 +56,7 @@ public static class TrapView
 
             json.WriteStartObject("owned");
             foreach (var (item, count) in Owned(world.Stock))
-                json.WriteNumber(item.ToString(System.Globalization.CultureInfo.InvariantCulture), count);
+                json.WriteNumber(item.ToString(CultureInfo.InvariantCulture), count);
             json.WriteEndObject();
 
             json.WriteStartArray("allowed");
@@ -134,7 +135,7 @@ public static class TrapView
         json.WriteStartObject();
         // The id is written as a string because JSON readers that use doubles lose precision on
         // longs above 2^53.
-        json.WriteString("id", trap.Id.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        json.WriteString("id", trap.Id.ToString(CultureInfo.InvariantCulture));
         json.WriteNumber("type", trap.TypeId);
         json.WriteNumber("floor", trap.Floor);
         json.WriteString("room", world.Catalog.RoomName(trap.RoomId));
@@ -181,7 +182,7 @@ public static class TrapView
     private static void WritePreset(Utf8JsonWriter json, PresetBook book, BaitPreset preset)
     {
         // Objects spliced: the preset shape lives in PresetJson, once
-        using var memory = new System.IO.MemoryStream();
+        using var memory = new MemoryStream();
         // The writer is disposed first so its output is flushed into the stream before parsing.
         using (var writer = new Utf8JsonWriter(memory))
             PresetJson.WritePreset(writer, preset);
@@ -233,7 +234,7 @@ public static class TrapView
 
     private static string Write(Action<Utf8JsonWriter> body)
     {
-        using var memory = new System.IO.MemoryStream();
+        using var memory = new MemoryStream();
         // The inner block disposes the writer, flushing it before the buffer is read.
         using (var json = new Utf8JsonWriter(memory))
         {
