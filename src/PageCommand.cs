@@ -130,7 +130,7 @@ public abstract record PageCommand
         }
 
         items = list;
-        // As with trap ids, an empty list fails, so Allow always names at least one creature.
+        // As with trap ids, an empty list fails, so Allow always names at least one bait.
         return list.Count > 0;
     }
 
@@ -154,7 +154,7 @@ public abstract record PageCommand
     /// <summary>`slmod|traphub|focus|{0|1}` – whether the player is typing in one of the page's fields.</summary>
     public sealed record Focus(bool IsTyping) : PageCommand;
 
-    /// <summary>`slmod|traphub|takeall` – serviced traps returned to the inventory.</summary>
+    /// <summary>`slmod|traphub|takeall` – every trap's catch collected.</summary>
     public sealed record TakeAll : PageCommand;
 
     /// <summary>`slmod|traphub|takefloor` – the same, but only on the player's current floor.</summary>
@@ -172,10 +172,10 @@ public abstract record PageCommand
     /// <summary>`slmod|traphub|rebait|{id}` – one trap rebaited.</summary>
     public sealed record Rebait(long TrapId) : PageCommand;
 
-    /// <summary>`slmod|traphub|take|{id}` – one serviced trap back in the inventory.</summary>
+    /// <summary>`slmod|traphub|take|{id}` – one trap's catch collected.</summary>
     public sealed record Take(long TrapId) : PageCommand;
 
-    /// <summary>`slmod|traphub|dismantle|{id}` – one serviced trap broken back into its parts.</summary>
+    /// <summary>`slmod|traphub|dismantle|{id}` – one trap dismantled.</summary>
     public sealed record Dismantle(long TrapId) : PageCommand;
 
     /// <summary>
@@ -191,7 +191,7 @@ public abstract record PageCommand
     public sealed record DeletePreset(string PresetId) : PageCommand;
 
     /// <summary>
-    /// `slmod|traphub|allow|{0|1}|{id,id,...}` – allows (`1`) or disallows (`0`) a set of creatures,
+    /// `slmod|traphub|allow|{0|1}|{id,id,...}` – allows (`1`) or disallows (`0`) a set of baits,
     /// given by their `.item` catalog ids.
     /// </summary>
     public sealed record Allow(bool IsAllowed, IReadOnlyList<int> ItemIds) : PageCommand;

@@ -14,9 +14,9 @@ namespace TrapHub.Core
         private const string Log = "BepInEx/LogOutput.log";
 
         /// <summary>
-        /// This has no doc comment, unlike NewPresetName below. The "newPreset" page label is a
-        /// separate Phrase with different Chinese wording, so editing one does not change the
-        /// other.
+        /// The name of the first preset, made when there is no preset book yet. The "newPreset" page
+        /// label is a separate Phrase with different Chinese wording, so editing one does not change
+        /// the other.
         /// </summary>
         public static readonly Phrase FirstPresetName = new("Any universal bait", "任意广谱诱饵");
 

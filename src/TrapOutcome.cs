@@ -1,7 +1,7 @@
 namespace TrapHub.Core;
 
 /// <summary>
-/// What a single trap-machine interaction amounted to. Each case is a separate record so
+/// What one action on the traps amounted to. Each case is a separate record so
 /// that a case only carries the data that is meaningful for it.
 /// </summary>
 public abstract record TrapOutcome
@@ -15,16 +15,16 @@ public abstract record TrapOutcome
     {
     }
 
-    /// <summary>No round in progress.</summary>
+    /// <summary>No game is loaded.</summary>
     public sealed record NoGame : TrapOutcome;
 
     /// <summary>The interaction could not run yet; <paramref name="Reason"/> says why.</summary>
     public sealed record NotReady(string Reason) : TrapOutcome;
 
-    /// <summary>A trap was reported gone rather than carried.</summary>
+    /// <summary>The trap is no longer there.</summary>
     public sealed record Gone : TrapOutcome;
 
-    /// <summary>Traps were baited from the console menu. <paramref name="NoBait"/>: how
+    /// <summary>Traps were baited. <paramref name="NoBait"/>: how
     /// many of the Count fed were bare. <paramref name="RefusedCount"/>: how many were
     /// refused.</summary>
     public sealed record Baited(int Count, int NoBait, int RefusedCount) : TrapOutcome;
@@ -52,7 +52,7 @@ public abstract record TrapOutcome
     /// <summary>The preset for the trap has no bait left.</summary>
     public sealed record NoBaitLeft(string Trap, string Preset) : TrapOutcome;
 
-    /// <summary>Count = queued, Floors = aggregate stack depth, RefusedCount = refusals.</summary>
+    /// <summary>Count = queued, Floors = the floors they are on, RefusedCount = refusals.</summary>
     public sealed record Taking(int Count, int Floors, int RefusedCount) : TrapOutcome;
 
     /// <summary>Nothing to take; <paramref name="AlreadyQueued"/> is how many were already
